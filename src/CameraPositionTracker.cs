@@ -160,6 +160,7 @@ public class CameraPositionTracker : MonoBehaviour
     {
         // Re-registers every known camera each frame, adding trackers to any that lost theirs.
         TrackRegisteredAllCameras();
+        m_capturedThisFrame = false;
     }
 
     protected void OnPostRender()

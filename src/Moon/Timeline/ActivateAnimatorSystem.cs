@@ -257,11 +257,37 @@ namespace Moon.Timeline
 		}
 
 		static int[] m_filthyCache = new int[1000];
+
+		void OnEnable()
+		{
+			s_instance = this;
+			UpdateManager.Register(this);
+		}
+
+		void OnDisable()
+		{
+			UpdateManager.Unregister(this);
+			s_instance = null;
+		}
+
+		/// <summary>
+		/// Requests are counted per frame: the freeze drops them once they have been settled.
+		/// </summary>
+		void OnFreeze()
+		{
+			ClearAll();
+		}
 	}
 
 	public abstract class TimelineSystem<TSystemType> : IUpdateHandlerWithExecutionOrderOffset where TSystemType : class, IUpdateHandlerWithExecutionOrderOffset
 	{
 		private static TSystemType m_instance = null;
+
+		protected TimelineSystem()
+		{
+			Init();
+			UpdateManager.Register(this);
+		}
 
 		public static TSystemType Instance
 		{
