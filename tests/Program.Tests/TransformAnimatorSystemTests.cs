@@ -84,8 +84,9 @@ namespace Program.Tests
             FrameLoop.PlayFrame();
 
             Assert.Equal(rotation, t.localRotation);
-            Assert.Equal(rotation, system.GetStaticRotation(t));
             AssertNear(new Vector3(2f, 2f, 2f), t.localScale);
+            t.localRotation = Quaternion.identity;
+            Assert.Equal(rotation, system.GetStaticRotation(t));
         }
 
         [Fact]
@@ -94,8 +95,8 @@ namespace Program.Tests
             Transform t = NewChild();
             system.SubmitStaticPosition(t, new Vector3(1f, 0f, 0f));
             FrameLoop.PlayFrame();
-            system.SubmitDynamicPosition(t, new Vector3(5f, 0f, 0f));
-            FrameLoop.PlayFrame();
+            t.localPosition = new Vector3(5f, 0f, 0f);
+            system.SubmitDynamicPosition(t, new Vector3(6f, 0f, 0f));
 
             system.RestoreStateFor(t);
             AssertNear(new Vector3(1f, 0f, 0f), t.localPosition);
