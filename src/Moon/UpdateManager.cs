@@ -16,8 +16,7 @@ namespace Moon
 
 		public static void Register(IUpdateHandler handler)
 		{
-			if (!s_handlers.Contains(handler))
-				s_handlers.Add(handler);
+			s_handlers.Add(handler);
 		}
 
 		public static void Unregister(IUpdateHandler handler)
