@@ -148,7 +148,9 @@ namespace Moon.Timeline
 			// ID in the list.
 			m_trackedObjectIDs.Remove(objectId);
 
-			m_stateByObjectId.Remove(objectId);
+			// The last entry gone, the freeze subscription made on the first entry goes too.
+			if (m_stateByObjectId.Remove(objectId) && m_stateByObjectId.Count == 0)
+				FrameEvent.CallAtOrBeforeFreeze -= OnFreeze;
 		}
 
 		public static void ClearAllStates()
