@@ -1,5 +1,3 @@
-using Moon;
-using Moon.Timeline;
 using UnityEngine;
 using System.Collections.Generic;
 
@@ -7,11 +5,11 @@ using System.Collections.Generic;
 
 namespace Moon.Timeline
 {
-	[ExecuteInEditMode]
 	/// <summary>
 	/// Tries to optimise the workflow related to the use of Activate Animator behaviour.
 	/// The most important aim of this system is reducing the number of submissions of enable/disable state.
 	/// </summary>
+	[ExecuteInEditMode]
 	public partial class ActivateAnimatorSystem : MonoBehaviour, IUpdateHandler
 	{
 		/// <summary>
@@ -175,7 +173,7 @@ namespace Moon.Timeline
 
 			foreach (int id in s_instance.m_trackedObjectIDs)
 			{
-				ActivateAnimatorSystem.ObjectState state = s_instance.m_stateByObjectId[id];
+				ObjectState state = s_instance.m_stateByObjectId[id];
 				if (state.GameObject)
 					state.GameObject.SetActive(state.OriginalObjectState);
 			}
@@ -224,13 +222,13 @@ namespace Moon.Timeline
 		/// Precedence: forced original while saving, then enabled if any enable request exists,
 		/// then disabled, then original. For example, 2 enable and 3 disable requests give enabled.
 		/// </summary>
-		private bool ResolveState(ObjectState controller)
+		private bool ResolveState(ObjectState objectState)
 		{
 			if (m_forceOriginalObjectState)
-				return controller.OriginalObjectState;
+				return objectState.OriginalObjectState;
 
-			int enabledStateSubmissions = controller.EnabledRequestsCount;
-			int disabledStateSubmissions = controller.DisabledRequestsCount;
+			int enabledStateSubmissions = objectState.EnabledRequestsCount;
+			int disabledStateSubmissions = objectState.DisabledRequestsCount;
 			if (enabledStateSubmissions > 0 && disabledStateSubmissions > 0)
 			{
 				return true; // if it's submitted in both states we must fall back to enabled, sorry.
@@ -242,7 +240,7 @@ namespace Moon.Timeline
 			else if (disabledStateSubmissions > 0)
 				return false;
 
-			return controller.OriginalObjectState;
+			return objectState.OriginalObjectState;
 		}
 
 		/// <summary>
