@@ -14,7 +14,7 @@ namespace Moon.Timeline
         HandoverDynamic = 1
     }
 
-    public class TransformAnimatorSystem : IExplicitFixedUpdateHandler, IExplicitUpdateHandlerBase, IUpdateHandlerBase, IExplicitUpdateHandler
+    public class TransformAnimatorSystem : IExplicitFixedUpdateHandler, IExplicitUpdateHandler
     {
         // Fields
         private static TransformAnimatorSystem m_instance;
@@ -428,6 +428,9 @@ namespace Moon.Timeline
 
             // Methods
 
+            /// <summary>
+            /// Takes a Nullable by ref, so the caller's value is passed without copying the struct.
+            /// </summary>
             public void SetHandoverPosition(ref Nullable<TransformAnimatorSystem.PositionModification> value)
             {
                 m_handoverPosition = value;
@@ -451,9 +454,6 @@ namespace Moon.Timeline
                 return m_handoverPosition.HasValue || m_handoverRotation.HasValue || m_handoverScale.HasValue;
             }
 
-            /// <summary>
-            /// Takes a Nullable by ref, so the caller's value is passed without copying the struct.
-            /// </summary>
             public void InvalidateHandoversForNextFrame()
             {
                 m_hasValidPositionHandover = m_hasValidRotationHandover = m_hasValidScaleHandover = false;
