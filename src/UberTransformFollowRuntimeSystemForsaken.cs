@@ -18,7 +18,7 @@ public class UberTransformFollowRuntimeSystemForsaken : IUpdateHandler
 
 		// Fills the shared camera position and matrix in place; when the main camera is untracked
 		// they keep their previous values.
-		bool cameraAvailable = CameraPositionTracker.GetTrackedCameraProps(Camera.main, ref UberTransformFollowBase.s_cameraPosition, ref UberTransformFollowBase.s_viewProjMatrix);
+		CameraPositionTracker.GetTrackedCameraProps(Camera.main, ref UberTransformFollowBase.s_cameraPosition, ref UberTransformFollowBase.s_viewProjMatrix);
 		int currentFrame = Time.frameCount;
 
 		// Iterating backwards lets an Update call remove its own entry without skipping the next
